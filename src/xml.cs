@@ -87,10 +87,11 @@ public class xml_node : IDisposable
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe bool XmlGetIntPtrValue(IntPtr* ip)
 	{
-		// The text must fit in Int32; otherwise this returns false and *ip is left untouched.
+		// The text is read as the long that the setter writes; text that is no such number, or
+		// that does not fit a pointer, returns false and *ip is left untouched.
 		try
 		{
-			IntPtr intPtr = (IntPtr)Convert.ToInt32(value);
+			IntPtr intPtr = (IntPtr)Convert.ToInt64(value);
 			*ip = intPtr;
 		}
 		catch (Exception)
