@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using FilterTemplate;
 
 namespace FilterSpace {
     public class ImageFilterBase
@@ -72,6 +73,21 @@ namespace FilterSpace {
 					}
 			return true;
         }
+
+		/// <summary>
+		/// Shows the settings dialog on a copy of the block, and writes the copy back only when
+		/// Apply is clicked. Returns whether it was.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe static bool ShowSettings(filtersettings* f) {
+			filtersettings copy = *f;
+			using (SettingsForm form = new SettingsForm(&copy)) {
+				form.ShowDialog();
+				if (!form.FilterCancelled)
+					*f = copy;
+				return !form.FilterCancelled;
+			}
+		}
 
 		/// <summary>
 		/// Runs the passes that the block names, each over one strip of rows a core, from the
