@@ -328,6 +328,50 @@ public class xml_parser
 	}
 
 	/// <summary>
+	/// Reads a tree written by write_xmltree_into_file. An element's value is the text right after
+	/// its opening tag. Of the elements at the top level the last one read is returned, so a
+	/// leading "&lt;?...?&gt;" declaration gives way to the root after it. Null for no element.
+	/// </summary>
+	public static xml_node read_xmltree_from_file(StreamReader sr)
+	{
+		xml_node root = null;
+		xml_node node = null;
+		string value = "";
+		read_value(sr, ref value);
+		while (sr.Peek() >= 0)
+		{
+			string xml_tag = "";
+			while (sr.Peek() >= 0 && !xml_tag.EndsWith(">"))
+			{
+				xml_tag += (char)sr.Read();
+			}
+			string name = "";
+			string attributes = "";
+			int result = interpret_tag(ref xml_tag, ref name, ref attributes);
+			read_value(sr, ref value);
+			if (result == 2)
+			{
+				node = node.parent;
+				continue;
+			}
+			xml_node child = new xml_node(node, name, attributes, result == 1 ? value : "");
+			if (node == null)
+			{
+				root = child;
+			}
+			else
+			{
+				node.children.Add(child);
+			}
+			if (result == 1)
+			{
+				node = child;
+			}
+		}
+		return root;
+	}
+
+	/// <summary>
 	/// Returns 0 for a "/&gt;" or "?&gt;" ending, 2 for a closing tag and 1 otherwise. Each strip
 	/// needs at least one char left, or indexing throws. For "&lt;img w=1/&gt;", name becomes
 	/// "img", attributes "w=1" and the result is 0.

@@ -106,3 +106,40 @@ public unsafe class XmlTests
 		ImageFilterBase.CreateImageSetting(null, "in", 3, 2, 12, 1, 1, 3, 3, null);
 	}
 }
+
+public class ReaderTests
+{
+	static xml_node Read(string text)
+	{
+		using (var sr = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(text))))
+			return xml_parser.read_xmltree_from_file(sr);
+	}
+
+	static string Shape(xml_node n)
+	{
+		return n.name + "[" + n.attributes + "]=" + n.value + "(" + string.Join(",", n.children.Select(c => { Assert.Same(n, c.parent); return Shape(c); })) + ")";
+	}
+
+	[Fact]
+	public void ReadsBackWhatTheWriterWrote()
+	{
+		var root = new xml_node(null, "Settings", "v=\"1\"", "");
+		root.XmlSetChildValueByName("Iterations", -2);
+		root.children.Add(new xml_node(root, "Image", "pin=\"in\" x=\"y\"", ""));
+		root.children[1].XmlSetChildValueByName("Width", 4);
+		root.children[1].XmlAddTag("Empty");
+		root.XmlSetChildValueByName("Name", "a b", false);
+		var ms = new MemoryStream();
+		using (var sw = new StreamWriter(ms))
+			xml_parser.write_xmltree_into_file(sw, root, "");
+		Assert.Equal(Shape(root), Shape(Read(Encoding.UTF8.GetString(ms.ToArray()))));
+	}
+
+	[Fact]
+	public void ReadsDeclarationAndEmptyElements()
+	{
+		var root = Read("<?xml version=\"1.0\"?>\n<root>\n\t<a/>\n\t<b k=\"v\">1</b>\n</root>\n");
+		Assert.Null(root.parent);
+		Assert.Equal("root[]=(a[]=(),b[k=\"v\"]=1())", Shape(root));
+	}
+}
