@@ -46,6 +46,15 @@ public unsafe class FilterTests
 		Assert.Equal(before, src);
 	}
 
+	[Fact]
+	public void IdentityIsWhatTheHostLists()
+	{
+		Assert.Equal("Erózió, Kiterjedés (Erosion, Dilation)", ImageFilter.GetFilterName());
+		Assert.Equal("Morfológiai (bináris) szűrők", ImageFilter.GetFilterGroupName());
+		Assert.Equal(new[] { 1000000, 1020000 }, new[] { ImageFilter.GetFilterVersion(), ImageFilter.GetAPIVersion() });
+		Assert.False(ImageFilter.CanLocalize());
+	}
+
 	static byte[] Noise(int length)
 	{
 		var rnd = new Random(5);
