@@ -29,11 +29,7 @@ public class xml_node : IDisposable
 		{
 			do
 			{
-				IDisposable disposable = children[num];
-				if (disposable != null)
-				{
-					disposable.Dispose();
-				}
+				children[num]?.Dispose();
 				num++;
 			}
 			while (num < children.Count);
@@ -80,8 +76,7 @@ public class xml_node : IDisposable
 
 	public unsafe void XmlSetIntValue(int* ivalue)
 	{
-		// Widening to long gives the same decimal text as the int itself.
-		value = ((long)(*ivalue)).ToString();
+		value = (*ivalue).ToString();
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -91,8 +86,7 @@ public class xml_node : IDisposable
 		// that does not fit a pointer, returns false and *ip is left untouched.
 		try
 		{
-			IntPtr intPtr = (IntPtr)Convert.ToInt64(value);
-			*ip = intPtr;
+			*ip = (IntPtr)Convert.ToInt64(value);
 		}
 		catch (Exception)
 		{
@@ -113,9 +107,7 @@ public class xml_node : IDisposable
 	/// </summary>
 	public void XmlAddTag(string tag)
 	{
-		string b;
-		string a = (b = "");
-		children.Add(new xml_node(this, tag, b, a));
+		children.Add(new xml_node(this, tag, "", ""));
 	}
 
 	/// <summary>
@@ -155,11 +147,7 @@ public class xml_node : IDisposable
 			{
 				if (children[num].name.ToUpper() == tag.ToUpper())
 				{
-					IDisposable disposable = children[num];
-					if (disposable != null)
-					{
-						disposable.Dispose();
-					}
+					children[num]?.Dispose();
 					children.RemoveAt(num);
 					return;
 				}
@@ -207,7 +195,7 @@ public class xml_node : IDisposable
 				{
 					if (!keepprevious)
 					{
-						children[num].value = ((long)value).ToString();
+						children[num].value = value.ToString();
 					}
 					return;
 				}
@@ -216,7 +204,7 @@ public class xml_node : IDisposable
 			while (num < children.Count);
 		}
 
-		children.Add(new xml_node(this, tag, "", ((long)value).ToString()));
+		children.Add(new xml_node(this, tag, "", value.ToString()));
 	}
 
 	/// <summary>
@@ -231,7 +219,7 @@ public class xml_node : IDisposable
 			{
 				if (children[num].name.ToUpper() == tag.ToUpper())
 				{
-					children[num].value = ((long)value).ToString();
+					children[num].value = value.ToString();
 					return;
 				}
 				num++;
@@ -239,7 +227,7 @@ public class xml_node : IDisposable
 			while (num < children.Count);
 		}
 
-		children.Add(new xml_node(this, tag, "", ((long)value).ToString()));
+		children.Add(new xml_node(this, tag, "", value.ToString()));
 	}
 
 	/// <summary>

@@ -18,13 +18,13 @@ namespace FilterSpace {
                 {
                     fs.children.Clear();
                     fs.children.Add(new xml_node(fs, "PinName", "", pin_name));
-                    fs.children.Add(new xml_node(fs, "Width", "", ((long)Width).ToString()));
-                    fs.children.Add(new xml_node(fs, "Height", "", ((long)Height).ToString()));
-                    fs.children.Add(new xml_node(fs, "Stride", "", ((long)Stride).ToString()));
-                    fs.children.Add(new xml_node(fs, "Packed", "", ((long)Packed).ToString()));
-                    fs.children.Add(new xml_node(fs, "Interleaved", "", ((long)Interleaved).ToString()));
-                    fs.children.Add(new xml_node(fs, "ChannelCount", "", ((long)ChannelCount).ToString()));
-                    fs.children.Add(new xml_node(fs, "PixelSize", "", ((long)PixelSize).ToString()));
+                    fs.children.Add(new xml_node(fs, "Width", "", Width.ToString()));
+                    fs.children.Add(new xml_node(fs, "Height", "", Height.ToString()));
+                    fs.children.Add(new xml_node(fs, "Stride", "", Stride.ToString()));
+                    fs.children.Add(new xml_node(fs, "Packed", "", Packed.ToString()));
+                    fs.children.Add(new xml_node(fs, "Interleaved", "", Interleaved.ToString()));
+                    fs.children.Add(new xml_node(fs, "ChannelCount", "", ChannelCount.ToString()));
+                    fs.children.Add(new xml_node(fs, "PixelSize", "", PixelSize.ToString()));
                     fs.children.Add(new xml_node(fs, "Data", "", ((long)Data).ToString()));
                     fs.children.Add(new xml_node(fs, "ChannelsBitAllocation", "", ""));
                 }
