@@ -1,9 +1,6 @@
 using System;
 using System.Threading;
-using Microsoft.VisualC;
 using System.Runtime.InteropServices;
-using System.Runtime.CompilerServices;
-using System.Runtime.ConstrainedExecution;
 
 namespace FilterSpace
 {
