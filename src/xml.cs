@@ -236,18 +236,18 @@ public class xml_node : IDisposable
 	/// </summary>
 	public int DangerousGetSize()
 	{
-		int num = (name.Length + attributes.Length + this.value.Length) * 2 + 16;
-		int num3 = 0;
+		int size = (name.Length + attributes.Length + value.Length) * 2 + 16;
+		int num = 0;
 		if (0 < children.Count)
 		{
 			do
 			{
-				num = children[num3].DangerousGetSize() + num;
-				num3++;
+				size = children[num].DangerousGetSize() + size;
+				num++;
 			}
-			while (num3 < children.Count);
+			while (num < children.Count);
 		}
-		return num;
+		return size;
 	}
 
 	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
